@@ -15,7 +15,6 @@ namespace StudyDaYuWen
         public StudentStudy()
         {
             InitializeComponent();
-            this.Title = Common.Service.ProjectName;
         }
     }
 }
