@@ -26,6 +26,7 @@ namespace InstallComponent
             {
                 // The key must hold a Path value, or ToString throws here.
                 string path = reg.GetValue("Path").ToString();
+                reg.Close();
                 // The Path value must end with a directory separator, because the script name is
                 // appended with no separator: "C:\App\" gives "C:\App\控件注册.bat".
                 path += "控件注册.bat";
@@ -44,6 +45,7 @@ namespace InstallComponent
             if (reg != null)
             {
                 string path = reg.GetValue("Path").ToString();
+                reg.Close();
                 DeleteFolder(path);
             }
 
