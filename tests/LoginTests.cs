@@ -94,14 +94,18 @@ public class PasswordIniTests
     {
         string ini = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName(), "pswd.ini");
         Directory.CreateDirectory(Path.GetDirectoryName(ini));
-        ComMethod.IniWriteValue("info", "13800000001", ComMethod.EncodeBase64("密码123"), ini);
-        ComMethod.IniWriteValue("info", "13800000002", ComMethod.EncodeBase64("abc"), ini);
-        ComMethod.IniWriteValue("info", "13800000001", ComMethod.EncodeBase64("new"), ini);
+        ComMethod.IniWriteValue("info", "13800000001", ComMethod.EncryptBase64("密码123"), ini);
+        ComMethod.IniWriteValue("info", "13800000002", ComMethod.EncryptBase64("abc"), ini);
+        ComMethod.IniWriteValue("info", "13800000001", ComMethod.EncryptBase64("new"), ini);
 
-        Assert.Equal("new", ComMethod.DecodeBase64(ComMethod.IniReadValue("info", "13800000001", ini)));
-        Assert.Equal("abc", ComMethod.DecodeBase64(ComMethod.IniReadValue("info", "13800000002", ini)));
+        Assert.Equal("new", ComMethod.DecryptBase64(ComMethod.IniReadValue("info", "13800000001", ini)));
+        Assert.Equal("abc", ComMethod.DecryptBase64(ComMethod.IniReadValue("info", "13800000002", ini)));
         Assert.Equal("", ComMethod.IniReadValue("info", "1380000000", ini));
         Assert.Equal(3, File.ReadAllLines(ini).Length);
+        // 文件里不可有密码本身或其 base64
+        Assert.DoesNotContain("YWJj", File.ReadAllText(ini));
+        // 旧版只编码的值解不开, 当作没存
+        Assert.Equal("", ComMethod.DecryptBase64("YWJj"));
         Directory.Delete(Path.GetDirectoryName(ini), true);
     }
 }

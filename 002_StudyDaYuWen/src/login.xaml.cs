@@ -145,7 +145,7 @@ namespace StudyDaYuWen
             if (loginfo.Status == "0")  //修改密码
             {
                 baseinfo phoneifo = Service.get_ProjectPhone(Service.G_Sub_Id);
-                if (phoneifo == null)
+                if (phoneifo == null || phoneifo.Status != "1")
                 {
                     FrmMessage frm = new FrmMessage(1, MessageInfo.msg9001);
                     frm.ShowDialog();
@@ -328,6 +328,7 @@ namespace StudyDaYuWen
 
         private void pswBox_LostFocus(object sender, RoutedEventArgs e)
         {
+            if (pswBox.Password == String.Empty)
             {
                 txt_note.Visibility = Visibility.Visible;
                 txt_note.Text = "请输入密码";
@@ -337,10 +338,13 @@ namespace StudyDaYuWen
         private void pswBox_GotFocus(object sender, RoutedEventArgs e)
         {
             txt_note.Visibility = Visibility.Collapsed;
+            if (name1 == txt_name.Text.Trim())  //账号没变时不覆盖已输入的密码与记住密码
+                return;
+            name1 = txt_name.Text.Trim();
             psw1 = ComMethod.IniReadValue("info", txt_name.Text.Trim(), System.IO.Path.Combine(ComMethod.basePath, "pswd.ini"));
             if (!String.IsNullOrEmpty(psw1))
             {
-                pswBox.Password = ComMethod.DecodeBase64(psw1);
+                pswBox.Password = ComMethod.DecryptBase64(psw1);
                 m_Rember = true;
 
             }
@@ -457,7 +461,11 @@ namespace StudyDaYuWen
             string phone = txt_name.Text.Trim();
             if (m_Rember)  //记住密码
             {
-                ComMethod.IniWriteValue("info", phone, ComMethod.EncodeBase64(pswBox.Password.Trim()), System.IO.Path.Combine(ComMethod.basePath, "pswd.ini"));
+                ComMethod.IniWriteValue("info", phone, ComMethod.EncryptBase64(pswBox.Password.Trim()), System.IO.Path.Combine(ComMethod.basePath, "pswd.ini"));
+            }
+            else  //不记住密码: 清掉以前存的
+            {
+                ComMethod.IniWriteValue("info", phone, string.Empty, System.IO.Path.Combine(ComMethod.basePath, "pswd.ini"));
             }
         }
     }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Security.Cryptography;
 using System.Text;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
@@ -71,14 +72,27 @@ namespace Common
             return -1;
         }
 
-        public static string EncodeBase64(string text)
+        /// <summary>
+        /// 用当前 Windows 用户的密钥 (DPAPI) 加密, 存为 base64: 别的用户读了文件也解不开
+        /// </summary>
+        public static string EncryptBase64(string text)
         {
-            return Convert.ToBase64String(Encoding.UTF8.GetBytes(text));
+            return Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(text), null, DataProtectionScope.CurrentUser));
         }
 
-        public static string DecodeBase64(string text)
+        /// <summary>
+        /// 解开 EncryptBase64 的值; 解不开 (如旧版只编码不加密的值) 时为空串
+        /// </summary>
+        public static string DecryptBase64(string text)
         {
-            return Encoding.UTF8.GetString(Convert.FromBase64String(text));
+            try
+            {
+                return Encoding.UTF8.GetString(ProtectedData.Unprotect(Convert.FromBase64String(text), null, DataProtectionScope.CurrentUser));
+            }
+            catch (CryptographicException)
+            {
+                return string.Empty;
+            }
         }
 
         /// <summary>
