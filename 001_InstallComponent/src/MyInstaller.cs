@@ -11,15 +11,15 @@ namespace InstallComponent
         public MyInstaller()
         {
             InitializeComponent();
-            AfterInstall += new InstallEventHandler(after);
-            AfterUninstall += new InstallEventHandler(afterun);
+            AfterInstall += MyInstaller_AfterInstall;
+            AfterUninstall += MyInstaller_AfterUninstall;
         }
      
 
         /// <summary>
         /// 安装后
         /// </summary>
-        protected void after(object sender, InstallEventArgs e)
+        protected void MyInstaller_AfterInstall(object sender, InstallEventArgs e)
         {
             Microsoft.Win32.RegistryKey reg = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey("QuariRa", true);
             if (reg != null)
@@ -39,7 +39,7 @@ namespace InstallComponent
         /// <summary>
         /// 删除后
         /// </summary>
-        protected void afterun(object sender, InstallEventArgs e)
+        protected void MyInstaller_AfterUninstall(object sender, InstallEventArgs e)
         {
             Microsoft.Win32.RegistryKey reg = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey("QuariRa", true);
             if (reg != null)
