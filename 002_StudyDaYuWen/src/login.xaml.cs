@@ -47,7 +47,6 @@ namespace StudyDaYuWen
             imgBrush.ImageSource = ComMethod.getImageSourceByString("img/背景.png");
             imgBrush.Stretch = System.Windows.Media.Stretch.Fill;
             this.Background = imgBrush;
-            this.Title = Common.Service.ProjectName;
             Common.Position.ImageNoZoom(241, 78, 842, 708, this.btn_login);
             btn_login.Source = ComMethod.getImageSourceByString("img/登录按钮.png");
             Common.Position.ImageNoZoom(212, 77, 857, 63, this.image_name);
@@ -174,7 +173,7 @@ namespace StudyDaYuWen
                     return false;
                 }
             }
-            JavaScriptSerializer js = new System.Web.Script.Serialization.JavaScriptSerializer();
+            JavaScriptSerializer js = new JavaScriptSerializer();
             baseinfo _loginfo = js.Deserialize<baseinfo>(loginfo.Msg);
             if (_loginfo == null)
             {
@@ -382,14 +381,13 @@ namespace StudyDaYuWen
 
         private System.Windows.Media.ImageSource getImageSourceByName(string pathName)
         {
-            System.Windows.Media.ImageSource imageSource = new BitmapImage(new Uri(ComMethod.basePath + pathName, UriKind.RelativeOrAbsolute));
-            return imageSource;
+            return new BitmapImage(new Uri(ComMethod.basePath + pathName, UriKind.RelativeOrAbsolute));
         }
 
         private void img_exit_MouseDown(object sender, MouseButtonEventArgs e)
         {
 
-            img_exit.Source = img_exit.Source = ComMethod.getImageSourceByString("img/登录退出按钮d.png");
+            img_exit.Source = ComMethod.getImageSourceByString("img/登录退出按钮d.png");
 
             FrmExit f = new FrmExit();
             f.ShowDialog();
@@ -454,7 +452,7 @@ namespace StudyDaYuWen
             pswBox.Password = string.Empty;
         }
         /// <summary>
-        /// 保存账号和记住密率
+        /// 保存账号和记住的密码
         /// </summary>
         private void saveNamePsw()
         {
