@@ -67,9 +67,9 @@ public class LoginTests : IClassFixture<LoginService>
     [Fact]
     public void ProjectPhoneIsReadFromService()
     {
-        baseinfo phoneifo = Service.get_ProjectPhone(Service.G_Sub_Id);
-        Assert.Equal("1", phoneifo.Status);
-        Assert.Equal("400-820-1001", js.Deserialize<projectPhone>(phoneifo.Msg).Data.Sub_Tel);
+        baseinfo phoneinfo = Service.get_ProjectPhone(Service.G_Sub_Id);
+        Assert.Equal("1", phoneinfo.Status);
+        Assert.Equal("400-820-1001", js.Deserialize<projectPhone>(phoneinfo.Msg).Data.Sub_Tel);
         Assert.Equal("0", Service.get_ProjectPhone("9999").Status);
     }
 

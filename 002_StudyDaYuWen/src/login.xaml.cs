@@ -143,30 +143,30 @@ namespace StudyDaYuWen
             }
             if (loginfo.Status == "0")  //修改密码
             {
-                baseinfo phoneifo = Service.get_ProjectPhone(Service.G_Sub_Id);
-                if (phoneifo == null || phoneifo.Status != "1")
+                baseinfo phoneinfo = Service.get_ProjectPhone(Service.G_Sub_Id);
+                if (phoneinfo == null || phoneinfo.Status != "1")
                 {
                     FrmMessage frm = new FrmMessage(1, MessageInfo.msg9001);
                     frm.ShowDialog();
                     return false;
                 }
 
-                if (phoneifo.Status == "1" && loginfo.Error_Code == "1007")
+                if (phoneinfo.Status == "1" && loginfo.Error_Code == "1007")
                 {
                     JavaScriptSerializer jsr = new JavaScriptSerializer();
-                    projectPhone ct = jsr.Deserialize<projectPhone>(phoneifo.Msg);
-                    if (ct == null || ct.Data == null)
+                    projectPhone projPhone = jsr.Deserialize<projectPhone>(phoneinfo.Msg);
+                    if (projPhone == null || projPhone.Data == null)
                     {
                         return false;
                     }
                     LostPsword setpsw = new LostPsword(this.ActualWidth, this.ActualHeight);
-                    setpsw.m_TelPhone = ct.Data.Sub_Tel;
+                    setpsw.m_TelPhone = projPhone.Data.Sub_Tel;
                     setpsw.m_Caption = loginfo.Msg;
                     setpsw.ShowDialog();
                     return false;
                 }
 
-                if (phoneifo.Status == "1" && !String.IsNullOrEmpty(loginfo.Msg))
+                if (phoneinfo.Status == "1" && !String.IsNullOrEmpty(loginfo.Msg))
                 {
                     FrmMessage frm = new FrmMessage(1, loginfo.Msg);
                     frm.ShowDialog();
@@ -337,29 +337,29 @@ namespace StudyDaYuWen
         private void pswBox_GotFocus(object sender, RoutedEventArgs e)
         {
             txt_note.Visibility = Visibility.Collapsed;
-            if (name1 == txt_name.Text.Trim())  //账号没变时不覆盖已输入的密码与记住密码
+            if (loadedName == txt_name.Text.Trim())  //账号没变时不覆盖已输入的密码与记住密码
                 return;
-            name1 = txt_name.Text.Trim();
-            psw1 = ComMethod.IniReadValue("info", txt_name.Text.Trim(), System.IO.Path.Combine(ComMethod.basePath, "pswd.ini"));
-            if (!String.IsNullOrEmpty(psw1))
+            loadedName = txt_name.Text.Trim();
+            savedPsw = ComMethod.IniReadValue("info", txt_name.Text.Trim(), System.IO.Path.Combine(ComMethod.basePath, "pswd.ini"));
+            if (!String.IsNullOrEmpty(savedPsw))
             {
-                pswBox.Password = ComMethod.DecryptBase64(psw1);
+                pswBox.Password = ComMethod.DecryptBase64(savedPsw);
                 m_Rember = true;
 
             }
             else
             {
-                pswBox.Password = psw1;
+                pswBox.Password = savedPsw;
                 m_Rember = false;
             }
         }
-        string name1 = string.Empty, psw1 = string.Empty;
+        string loadedName = string.Empty, savedPsw = string.Empty;
         #endregion
 
         private void image_psw_MouseDown(object sender, MouseButtonEventArgs e)
         {
-            baseinfo phoneifo = Service.get_ProjectPhone(Service.G_Sub_Id);
-            if (phoneifo == null || phoneifo.Status != "1")
+            baseinfo phoneinfo = Service.get_ProjectPhone(Service.G_Sub_Id);
+            if (phoneinfo == null || phoneinfo.Status != "1")
             {
                 FrmMessage frm = new FrmMessage(1, MessageInfo.msg9001);
                 frm.ShowDialog();
@@ -367,14 +367,14 @@ namespace StudyDaYuWen
             }
 
             JavaScriptSerializer jsr = new JavaScriptSerializer();
-            projectPhone ct = jsr.Deserialize<projectPhone>(phoneifo.Msg);
-            if (ct == null || ct.Data == null)
+            projectPhone projPhone = jsr.Deserialize<projectPhone>(phoneinfo.Msg);
+            if (projPhone == null || projPhone.Data == null)
             {
                 return;
             }
 
             LostPsword setpsw = new LostPsword(this.ActualWidth,this.ActualHeight);
-            setpsw.m_TelPhone = ct.Data.Sub_Tel;
+            setpsw.m_TelPhone = projPhone.Data.Sub_Tel;
             setpsw.ShowDialog();
 
         }
