@@ -216,22 +216,22 @@ namespace StudyDaYuWen
                         {
 
                             Service.G_Oss_Url = Service.G_DataALL.Oss_Url;
-                            Service.G_Licateall = Service.G_DataALL.Sub_Info;
-                            if (Service.G_Licateall.Count > 0)
-                                Service.G_TabType = Service.G_Licateall[0].ID;
-                            if (Service.G_Licateall.Count <= 0)
+                            Service.G_Subjects = Service.G_DataALL.Sub_Info;
+                            if (Service.G_Subjects.Count > 0)
+                                Service.G_TabType = Service.G_Subjects[0].ID;
+                            if (Service.G_Subjects.Count <= 0)
                             {
                                 FrmMessage frm = new FrmMessage(1, MessageInfo.msg9003);
                                 frm.ShowDialog();
                                 return false;
                             }
-                            if (Service.G_Licateall[0].Lib_Arr.Count <= 0)
+                            if (Service.G_Subjects[0].Lib_Arr.Count <= 0)
                             {
                                 FrmMessage frm = new FrmMessage(1, MessageInfo.msg9004);
                                 frm.ShowDialog();
                                 return false;
                             }
-                            ComMethod.saveImgToLocal(Service.G_DataALL.Oss_Url, Service.G_Licateall[0].Lib_Arr[0]);
+                            ComMethod.saveImgToLocal(Service.G_DataALL.Oss_Url, Service.G_Subjects[0].Lib_Arr[0]);
                         }
                         else
                         {

@@ -38,13 +38,13 @@ namespace Common
     public class SubInfo
     {
         public string Oss_Url;
-        public List<Licate> Sub_Info;
+        public List<Subject> Sub_Info;
     }
 
     /// <summary>
     /// 科目与其课程库
     /// </summary>
-    public class Licate
+    public class Subject
     {
         public string ID;
         public List<LibInfo> Lib_Arr;

@@ -22,7 +22,7 @@ namespace Common
         public static string G_Sub_Id = ConfigurationManager.AppSettings["Sub_Id"];
         public static string G_UserName, G_token, G_QrCodeUrl, G_Oss_Url, G_TabType;
         public static SubInfo G_DataALL;
-        public static List<Licate> G_Licateall;
+        public static List<Subject> G_Subjects;
 
         /// <summary>
         /// 登录
