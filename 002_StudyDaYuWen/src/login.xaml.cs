@@ -151,7 +151,7 @@ namespace StudyDaYuWen
                     return false;
                 }
 
-                if (phoneinfo.Status == "1" && loginfo.Error_Code == "1007")
+                if (loginfo.Error_Code == "1007")
                 {
                     JavaScriptSerializer jsr = new JavaScriptSerializer();
                     projectPhone projPhone = jsr.Deserialize<projectPhone>(phoneinfo.Msg);
@@ -166,7 +166,7 @@ namespace StudyDaYuWen
                     return false;
                 }
 
-                if (phoneinfo.Status == "1" && !String.IsNullOrEmpty(loginfo.Msg))
+                if (!String.IsNullOrEmpty(loginfo.Msg))
                 {
                     FrmMessage frm = new FrmMessage(1, loginfo.Msg);
                     frm.ShowDialog();
