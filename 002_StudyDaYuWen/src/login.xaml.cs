@@ -457,14 +457,8 @@ namespace StudyDaYuWen
         private void saveNamePsw()
         {
             string phone = txt_name.Text.Trim();
-            if (m_Rember)  //记住密码
-            {
-                ComMethod.IniWriteValue("info", phone, ComMethod.EncryptBase64(pswBox.Password.Trim()), System.IO.Path.Combine(ComMethod.basePath, "pswd.ini"));
-            }
-            else  //不记住密码: 清掉以前存的
-            {
-                ComMethod.IniWriteValue("info", phone, string.Empty, System.IO.Path.Combine(ComMethod.basePath, "pswd.ini"));
-            }
+            string psw = m_Rember ? ComMethod.EncryptBase64(pswBox.Password.Trim()) : string.Empty;  //记住密码; 不记住时清掉以前存的
+            ComMethod.IniWriteValue("info", phone, psw, System.IO.Path.Combine(ComMethod.basePath, "pswd.ini"));
         }
     }
 }
