@@ -340,7 +340,7 @@ namespace StudyDaYuWen
             if (loadedName == txt_name.Text.Trim())  //账号没变时不覆盖已输入的密码与记住密码
                 return;
             loadedName = txt_name.Text.Trim();
-            savedPsw = ComMethod.IniReadValue("info", txt_name.Text.Trim(), System.IO.Path.Combine(ComMethod.basePath, "pswd.ini"));
+            savedPsw = ComMethod.IniReadValue("info", loadedName, System.IO.Path.Combine(ComMethod.basePath, "pswd.ini"));
             if (!String.IsNullOrEmpty(savedPsw))
             {
                 pswBox.Password = ComMethod.DecryptBase64(savedPsw);
